@@ -22,15 +22,15 @@ namespace RpiConcurrency
 
         void Run()
         {
-            var i = 100;
+            var remaining = 100;
 
             while (_userMessages.TryDequeue(out var message))
             {
                 _receive(message);
 
-                i--;
-                if (i == 0) break; // Relinquish processing time,
-                                   // schedule to run again if there is more work.
+                remaining--;
+                if (remaining == 0) break; // Relinquish processing time,
+                                           // schedule to run again if there is more work.
             }
 
             Interlocked.Exchange(ref _status, MailboxStatus.Idle);
